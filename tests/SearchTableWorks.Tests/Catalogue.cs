@@ -57,6 +57,7 @@ namespace SearchTableWorks.Tests {
             c.Insert("LanguageDependentInfo", 8, 500, 1, 0, 0, "Indoor");
             c.Insert("LanguageDependentInfo", 9, 500, 1, 1031, 0, "Innen");
             c.Insert("ArticleLink", 100, 500);
+            c.Insert("ArticleLink", 100, 500);
             c.Insert("SortingGroup", 600, 2);
             c.Insert("ArticleLink", 100, 600);
             c.Insert("LanguageDependentInfo", 10, 600, 1, 0, 0, "Series A");
