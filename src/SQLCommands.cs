@@ -66,7 +66,7 @@ namespace SearchTableWorks {
             public static string CheckSearchTableForLanguage {
                 // Counts Article/LDC rows of one language; no rows gives no result, which callers
                 // treat as false.
-                get { return "SELECT Count(SearchTable.ArticleNodeId) FROM SearchTable GROUP BY SearchTable.LanguageId, SearchTable.Category, SearchTable.ProductPart HAVING (((SearchTable.LanguageId)=[langId]) AND ((SearchTable.Category)='LDC' AND ((SearchTable.ProductPart)='Article'));"; }
+                get { return "SELECT Count(SearchTable.ArticleNodeId) FROM SearchTable GROUP BY SearchTable.LanguageId, SearchTable.Category, SearchTable.ProductPart HAVING (((SearchTable.LanguageId)=[langId]) AND ((SearchTable.Category)='LDC') AND ((SearchTable.ProductPart)='Article'));"; }
             }
 
             public static string GetUsedLanguages {
