@@ -70,7 +70,8 @@ namespace SearchTableWorks {
             }
 
             public static string GetUsedLanguages {
-                get { return "SELECT LanguageDependentInfo.LangId FROM LanguageDependentInfo GROUP BY LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.LanguageID HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1) AND ((LanguageDependentInfo.LanguageID)=[langId]));"; }
+                // Every language that has infos of type 1, as CheckLangDepInfosForLanguage accepts it.
+                get { return "SELECT LanguageDependentInfo.LanguageID FROM LanguageDependentInfo GROUP BY LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.LanguageID HAVING (((LanguageDependentInfo.LanguageDependentInfoTypeID)=1));"; }
             }
 
         }

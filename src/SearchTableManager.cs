@@ -862,8 +862,7 @@ namespace SearchTableWorks {
 
             try {
                 if (this.m_DBA.State == ConnectionState.Open) {
-                    // GetUsedLanguages filters by a [langId] parameter but is run with no
-                    // parameters; a failure is swallowed and an empty list is returned.
+                    // A failure is swallowed and an empty list is returned.
                     DataTable dt = this.m_DBA.ExecuteDBQuery(SQLCommands.GetUsedLanguages, null, false);
                     foreach (DataRow row in dt.Rows) {
                         if (row.ItemArray.Length > 0) {
