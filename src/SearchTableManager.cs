@@ -413,8 +413,7 @@ namespace SearchTableWorks {
             try {
                 conn.Open();
                 if (conn.State == ConnectionState.Open) {
-                    // This count query always returns exactly one row, so Rows.Count is never 0
-                    // and a successful call reports false even when the table holds no data.
+                    // This count query always returns exactly one row, holding the count.
                     string query = "SELECT COUNT(ArticleNodeID) FROM SearchTable;";
                     using (OleDatabaseCommand comm = new OleDatabaseCommand(conn.Reference, query)) {
 
@@ -423,7 +422,7 @@ namespace SearchTableWorks {
                         object result = comm.Execute();
 
                         if (result is DataTable) {
-                            retVal = (result as DataTable).Rows.Count == 0;
+                            retVal = Convert.ToInt32((result as DataTable).Rows[0][0]) == 0;
                         }
                     }
                 }
