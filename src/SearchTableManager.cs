@@ -970,9 +970,8 @@ namespace SearchTableWorks {
                             System.IO.File.Delete(schemaPath);
                             System.IO.File.Delete(tablePath);
 
-                            // LangId is not set here; callers compare LangId to decide whether to
-                            // reload, so a table read this way is not marked as loaded for its
-                            // language.
+                            // Callers compare LangId to decide whether to reload.
+                            this.LangId = lcid;
                             retVal = true;
                         }
                     } catch {
