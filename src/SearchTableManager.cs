@@ -1516,6 +1516,7 @@ namespace SearchTableWorks {
                         foreach (var langId in langIdList) {
                             // Forces a new zip for each language; this reloads m_Table from the
                             // database once per language, on the worker thread.
+                            this.PreFilterDbTable(langId);
                             bool tried = this.WriteLanguageDependendXmlTable(langId, true);
                         }
                     }
