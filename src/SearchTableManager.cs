@@ -750,15 +750,14 @@ namespace SearchTableWorks {
         /// <param name="langId">The LCID.</param>
         /// <param name="table">The table.</param>
         public QueryResult GetSearchTableFromDb(int langId, out DataTable table) {
-            QueryResult retVal = QueryResult.NONE;
+            QueryResult retVal = QueryResult.SUCCESS;
             // Unlike GetArticleInfoTable, this always reloads from the database and never reads
             // the zip cache.
             if (this.m_Table == null || LangId != langId) {
                 retVal = this.PreFilterDbTable(langId);
             }
 
-            // Returns a copy, so the caller can change it without touching the cached table; the
-            // result is NONE when nothing had to be loaded.
+            // Returns a copy, so the caller can change it without touching the cached table.
             table = this.m_Table.Copy();
 
             return retVal;
