@@ -5,6 +5,7 @@ namespace SearchTableWorks.Example {
     using System.Collections.Generic;
     using System.Data;
     using System.IO;
+    using System.Linq;
     using System.Threading;
     using Dial.Data.OleDatabases;
 
@@ -43,6 +44,7 @@ namespace SearchTableWorks.Example {
 
                 DataTable pivot;
                 Console.WriteLine("Article infos in 1031: {0}", manager.GetArticleInfoTable(1031, out pivot, null, false, infos, "ArticleNodeId"));
+                Console.WriteLine(string.Join(" | ", pivot.Columns.Cast<DataColumn>().Select(column => column.ColumnName)));
                 foreach (DataRow row in pivot.Rows) {
                     Console.WriteLine(string.Join(" | ", Array.ConvertAll(row.ItemArray, Convert.ToString)));
                 }
