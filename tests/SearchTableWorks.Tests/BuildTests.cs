@@ -37,7 +37,7 @@ namespace SearchTableWorks.Tests {
                 Assert.Equal("Deckenleuchte", c.Cell(100, 1031, ProductParts.Article, SearchCategories.Name));
                 Assert.Equal("Ceiling light", c.Cell(100, 0, ProductParts.Article, SearchCategories.Name));
                 Assert.Equal("N-100", c.Cell(100, 1031, ProductParts.Article, SearchCategories.Number));
-                Assert.Equal(string.Empty, c.Cell(200, 1031, ProductParts.Article, SearchCategories.Number));
+                Assert.Equal(0, c.Query("SELECT * FROM SearchTable WHERE ArticleNodeId = 200 AND Category = 'Number';").Rows.Count);
                 Assert.Equal("101", c.Cell(100, 1031, ProductParts.Article, SearchCategories.Picture));
                 Assert.Equal("Runde Leuchte", c.Cell(100, 1031, ProductParts.Article, SearchCategories.DescriptionText));
                 Assert.Equal("4", c.Cell(100, 1031, ProductParts.Article, SearchCategories.DescriptionId));
