@@ -73,7 +73,7 @@ namespace SearchTableWorks.Tests {
 
                 Assert.True(System.IO.File.Exists(Path.Combine(c.Folder, "SearchTable(0).zip")));
                 Assert.True(System.IO.File.Exists(Path.Combine(c.Folder, "SearchTable(1031).zip")));
-                Assert.True(SpinWait(() => { lock (progress) { return progress.Contains(100); } }));
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => { lock (progress) { return progress.Contains(100); } }, 10000));
             }
         }
 
@@ -192,10 +192,6 @@ namespace SearchTableWorks.Tests {
                 Assert.Equal("DBType", second.Rows[1][0]);
                 Assert.Equal("Catalogue", second.Rows[1][1]);
             }
-        }
-
-        private static bool SpinWait(System.Func<bool> condition) {
-            return System.Threading.SpinWait.SpinUntil(condition, 10000);
         }
     }
 }
