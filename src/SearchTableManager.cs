@@ -943,8 +943,9 @@ namespace SearchTableWorks {
             bool retVal = false;
 
             // The cached table is replaced before reading, so a failed read leaves an empty,
-            // schema-less table instead of the old one.
+            // schema-less table instead of the old one, and no language marked as loaded.
             this.m_Table = new DataTable();
+            this.LangId = -1;
 
             string path = Path.GetDirectoryName(this.DbPath);
 

@@ -175,14 +175,19 @@ namespace SearchTableWorks.Tests {
                 Assert.False(manager.WriteLanguageDependendXmlTable(1031, false));
                 Assert.True(manager.WriteLanguageDependendXmlTable(1031, true));
                 Assert.False(manager.ReadLanguageDependendXmlTable(2057));
+                List<int> ids;
+                Assert.Equal(QueryResult.SUCCESS, manager.GetArticleNodeIdList(1031, out ids));
+                Assert.Equal(new List<int> { 100, 200, 250 }, ids);
+                Assert.True(manager.WriteLanguageDependendXmlTable(1031, true));
 
                 using (SearchTableManager reader = new SearchTableManager(c.DbPath, string.Empty)) {
                     Assert.True(reader.ReadLanguageDependendXmlTable(1031));
                     Assert.Equal(1031, reader.LangId);
                     Assert.Equal(typeof(int), reader.SearchTable.Columns["ArticleNodeId"].DataType);
                     Assert.False(System.IO.File.Exists(Path.Combine(c.Folder, "SearchTable(1031).xml")));
+                    reader.GetArticleNodeIdList(1031, out ids);
+                    Assert.Equal(new List<int> { 100, 200, 250 }, ids);
 
-                    List<int> ids;
                     reader.GetArticleNodeIdList(0, new SearchTableEntry(0, 0, ProductParts.Article, SearchCategories.Name, "Ceiling light", 0), out ids);
                     Assert.Equal(new List<int> { 100 }, ids);
                 }
