@@ -7,6 +7,7 @@ namespace SearchTableWorks {
     using System.Data.OleDb;
     using System.Globalization;
     using System.IO;
+    using System.Runtime.CompilerServices;
     using System.Text;
     using Dial.Data.OleDatabases;
     using Structure;
@@ -51,7 +52,9 @@ namespace SearchTableWorks {
 
         /// <summary>
         /// Shared connection used by the background build and by the query methods; most callers
-        /// note whether it was already open and restore that state afterwards.
+        /// note whether it was already open and restore that state afterwards. The methods that
+        /// use it or m_Table while a build may run lock the manager
+        /// (MethodImplOptions.Synchronized), so the two threads take turns.
         /// </summary>
         private readonly OleDatabaseAccess m_DBA;
 
@@ -442,6 +445,7 @@ namespace SearchTableWorks {
         /// <returns>
         /// 	<c>true</c> if [is lang id in database] [the specified lcid]; otherwise, <c>false</c>.
         /// </returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool IsLangIdInDatabase(int lcid) {
             bool retVal = false;
             bool wasAlreadyOpen = this.m_DBA.State == ConnectionState.Open;
@@ -482,6 +486,7 @@ namespace SearchTableWorks {
         /// <returns>
         /// 	<c>true</c> if [is lang id in search table] [the specified lcid]; otherwise, <c>false</c>.
         /// </returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool IsLangIdInSearchTable(int lcid) {
             bool retVal = false;
             bool wasAlreadyOpen = this.m_DBA.State == ConnectionState.Open;
@@ -563,6 +568,7 @@ namespace SearchTableWorks {
         /// <param name="filteredArticleIds">The filtered article ids.</param>
         /// <param name="overrideExisting">if set to <c>true</c> [override existing].</param>
         /// <param name="infoList">The info list to use.</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public QueryResult GetArticleInfoTable(int langId, out DataTable table, List<int> filteredArticleIds, bool overrideExisting, List<KeyValuePair<ProductParts, SearchCategories>> infoList) {
             QueryResult result = QueryResult.SUCCESS;
 
@@ -749,6 +755,7 @@ namespace SearchTableWorks {
         /// </summary>
         /// <param name="langId">The LCID.</param>
         /// <param name="table">The table.</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public QueryResult GetSearchTableFromDb(int langId, out DataTable table) {
             QueryResult retVal = QueryResult.SUCCESS;
             // Unlike GetArticleInfoTable, this always reloads from the database and never reads
@@ -769,6 +776,7 @@ namespace SearchTableWorks {
         /// <param name="langId">The LCID.</param>
         /// <param name="Entry">The Search Entry.</param>
         /// <param name="ArticleIds">The article ids (out).</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public QueryResult GetArticleNodeIdList(int langId, SearchTableEntry Entry, out List<int> ArticleIds) {
             ArticleIds = null;
 
@@ -816,6 +824,7 @@ namespace SearchTableWorks {
         /// </summary>
         /// <param name="langId">The LCID.</param>
         /// <param name="ArticleIds">The article ids (out).</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public QueryResult GetArticleNodeIdList(int langId, out List<int> ArticleIds) {
             ArticleIds = null;
 
@@ -850,6 +859,7 @@ namespace SearchTableWorks {
         /// <summary>
         /// Gets the available product languages based on LanguageDependendInfo.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public List<int> GetUsedLanguageList() {
             List<int> retVal = new List<int>();
 
@@ -885,6 +895,7 @@ namespace SearchTableWorks {
         /// <param name="lcid">The LCID.</param>
         /// <param name="overrideExistent">if set to <c>true</c> [override existent].</param>
         /// <returns>The LCID xml.</returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool WriteLanguageDependendXmlTable(int lcid, bool overrideExistent) {
 
             bool retVal = false;
@@ -938,6 +949,7 @@ namespace SearchTableWorks {
         /// </summary>
         /// <param name="lcid">The LCID.</param>
         /// <returns>If the table has been read.</returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool ReadLanguageDependendXmlTable(int lcid) {
 
             bool retVal = false;
@@ -1438,7 +1450,8 @@ namespace SearchTableWorks {
         #region Private Helper Methods
 
         /// <summary>
-        /// Runs on a worker thread; it uses m_DBA while the UI thread may also touch it.
+        /// Runs on a worker thread; it uses m_DBA and m_Table while the UI thread may also touch
+        /// them, so its writes take the lock on the manager that the query methods take.
         /// </summary>
         private void m_BW_DoWork(object sender, DoWorkEventArgs e) {
             e.Result = NonQueryResult.NOACTION;
@@ -1515,9 +1528,13 @@ namespace SearchTableWorks {
 
                         foreach (var langId in langIdList) {
                             // Forces a new zip for each language; this reloads m_Table from the
-                            // database once per language, on the worker thread.
-                            this.PreFilterDbTable(langId);
-                            bool tried = this.WriteLanguageDependendXmlTable(langId, true);
+                            // database once per language, on the worker thread, under the lock of
+                            // the query methods, so that none of them loads another language
+                            // between the two calls.
+                            lock (this) {
+                                this.PreFilterDbTable(langId);
+                                bool tried = this.WriteLanguageDependendXmlTable(langId, true);
+                            }
                         }
                     }
                 } else {
@@ -1535,8 +1552,11 @@ namespace SearchTableWorks {
         }
 
         private void m_BW_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            // Also closes a connection the caller had open before starting the build.
-            this.m_DBA.CloseDBConnection();
+            // Also closes a connection the caller had open before starting the build; under the
+            // lock, so that no query method on another thread has it closed while using it.
+            lock (this) {
+                this.m_DBA.CloseDBConnection();
+            }
             if (this.OnFinished != null) {
                 this.OnFinished(sender, e);
             } else {
@@ -1637,6 +1657,7 @@ namespace SearchTableWorks {
             return info.Translations.ContainsKey(languageId) ? info.Translations[languageId] : info.Content;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private NonQueryResult WriteArticleInSearchTable(Article art, IEnumerable<int> langIds, IEnumerable<KeyValuePair<ProductParts, SearchCategories>> infosToUse, bool nagMode, DBA structDBA) {
             if (langIds == null) {
                 throw new ArgumentNullException("langIds");

@@ -4,6 +4,7 @@ namespace SearchTableWorks.Tests {
     using System.Data;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using Xunit;
 
     public class QueryTests {
@@ -205,6 +206,45 @@ namespace SearchTableWorks.Tests {
                     DataTable table;
                     reader.GetArticleInfoTable(1031, out table, new List<int> { 200 }, false, Catalogue.Infos(ProductParts.Article, SearchCategories.Name));
                     Assert.Equal("Wandlampe", table.Rows[0]["Article_Name"]);
+                }
+            }
+        }
+
+        [Fact]
+        public void QueriesDuringABuildGetTheirLanguageAndTheZipsGetTheBuild() {
+            using (Catalogue c = Catalogue.Full()) {
+                for (int id = 1000; id < 1100; id++) {
+                    c.Insert("Luminaire", id, 1, "LUM-" + id, 7, 0);
+                    c.Insert("LanguageDependentInfo", id * 10, id, 1, 0, 0, "Light");
+                    c.Insert("LanguageDependentInfo", id * 10 + 1, id, 1, 1031, 0, "Leuchte");
+                }
+
+                using (SearchTableManager manager = Build(c)) {
+                    List<KeyValuePair<ProductParts, SearchCategories>> infos = Catalogue.Infos(ProductParts.Article, SearchCategories.Name);
+                    c.Query("UPDATE LanguageDependentInfo SET Content = Content || '#';");
+                    ManualResetEventSlim finished = new ManualResetEventSlim();
+                    manager.OnFinished += (sender, e) => finished.Set();
+                    List<string> names = new List<string>();
+                    Catalogue.Run(manager, () => {
+                        manager.BuildSearchTableInDb(Languages, infos, true, false);
+                        do {
+                            foreach (int lang in Languages) {
+                                DataTable table;
+                                if (manager.GetArticleInfoTable(lang, out table, new List<int> { 100 }, false, infos) == QueryResult.SUCCESS) {
+                                    names.Add(lang + ":" + table.Rows[0]["Article_Name"].ToString().TrimEnd('#'));
+                                }
+                            }
+                        } while (!finished.Wait(1));
+                    });
+
+                    Assert.All(names, name => Assert.Contains(name, new[] { "0:Ceiling light", "1031:Deckenleuchte" }));
+                    foreach (int lang in Languages) {
+                        using (SearchTableManager reader = new SearchTableManager(c.DbPath, string.Empty)) {
+                            DataTable table;
+                            reader.GetArticleInfoTable(lang, out table, new List<int> { 100 }, false, infos);
+                            Assert.EndsWith("#", (string)table.Rows[0]["Article_Name"]);
+                        }
+                    }
                 }
             }
         }
