@@ -335,12 +335,12 @@ namespace SearchTableWorks {
             switch (r) {
                 case QueryResult.SUCCESS:
                     return this.BuildSearchTableInDb(langIds, infosToUse, ids, overwrite, alwaysRefill, nagMode);
-                // NONE means the id query failed, so it becomes FAIL; any other non-success result
-                // becomes NOACTION and no completion event is raised.
+                // NONE and ERROR mean the id query failed, so it becomes FAIL, and the completion
+                // event is raised as on the other paths.
                 case QueryResult.NONE:
-                    return NonQueryResult.FAIL;
                 default:
-                    return NonQueryResult.NOACTION;
+                    this.m_BW_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(NonQueryResult.FAIL, null, false));
+                    return NonQueryResult.FAIL;
             }
         }
 

@@ -104,7 +104,8 @@ namespace SearchTableWorks.Tests {
             using (Catalogue c = new Catalogue())
             using (SearchTableManager manager = new SearchTableManager(Path.Combine(c.Folder, "missing.db"), string.Empty)) {
                 List<KeyValuePair<ProductParts, SearchCategories>> infos = Catalogue.Infos(ProductParts.Article, SearchCategories.Name);
-                Assert.Equal(NonQueryResult.NOACTION, manager.BuildSearchTableInDb(Languages, infos, true, false));
+                RunWorkerCompletedEventArgs failed = Catalogue.Run(manager, () => Assert.Equal(NonQueryResult.FAIL, manager.BuildSearchTableInDb(Languages, infos, true, false)));
+                Assert.Equal(NonQueryResult.FAIL, failed.Result);
 
                 RunWorkerCompletedEventArgs e = Catalogue.Run(manager, () => manager.BuildSearchTableInDb(Languages, infos, new List<int> { 100 }, true, false));
                 Assert.Equal(NonQueryResult.NOACTION, e.Result);
