@@ -764,8 +764,9 @@ namespace SearchTableWorks {
                 retVal = this.PreFilterDbTable(langId);
             }
 
-            // Returns a copy, so the caller can change it without touching the cached table.
-            table = this.m_Table.Copy();
+            // Returns a copy, so the caller can change it without touching the cached table; no
+            // table when none could be loaded.
+            table = this.m_Table != null ? this.m_Table.Copy() : null;
 
             return retVal;
         }

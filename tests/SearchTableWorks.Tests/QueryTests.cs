@@ -144,6 +144,13 @@ namespace SearchTableWorks.Tests {
 
                 Assert.Equal(QueryResult.ERROR, manager.GetSearchTableFromDb(2057, out table));
             }
+
+            using (Catalogue c = new Catalogue())
+            using (SearchTableManager unbuilt = new SearchTableManager(c.DbPath, string.Empty)) {
+                DataTable table;
+                Assert.Equal(QueryResult.ERROR, unbuilt.GetSearchTableFromDb(1031, out table));
+                Assert.Null(table);
+            }
         }
 
         [Fact]
