@@ -1829,12 +1829,12 @@ namespace SearchTableWorks {
                                                 }
                                             }
                                             break;
-                                        // DCMaxDimension has no branch of its own and falls
-                                        // through, so it indexes DCControlable categories.
+                                        // DCMaxDimension shares this branch and reads the
+                                        // categories of its own subtype.
                                         case SearchCategories.DCMaxDimension:
                                         case SearchCategories.DCControlable:
                                             foreach (DesignCategory category in art.DesignCategories) {
-                                                if (category.NodeSubType == (int)ProductSubTypes.DCControlable) {
+                                                if (category.NodeSubType == (int)(pair.Value == SearchCategories.DCMaxDimension ? ProductSubTypes.DCMaxDimension : ProductSubTypes.DCControlable)) {
                                                     foreach (int langId in langIds) {
                                                         value = category.GetName(langId);
                                                         tableEntry = new SearchTableEntry(artId, langId, pair.Key, pair.Value, value, category.ID);

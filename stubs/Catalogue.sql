@@ -13,7 +13,7 @@ CREATE TABLE Luminaire (ArticleNodeID INT, ArticleInfoID INT, InternalIdentifier
 -- Files of a node: NodeSubType 1 are additional files, found by InternalName (Pic1, PDF1, ...);
 -- FileCategory 1 are pictures, and the one with SortNo 0 is the node's picture.
 CREATE TABLE File (ID INT, NodeID INT, NodeSubType INT, LanguageID INT, InternalName VARCHAR(255), FileCategory INT, SortNo INT);
--- NodeSubType is Structure.ProductSubTypes, 1 to 6, or a lamp type.
+-- NodeSubType is Structure.ProductSubTypes, 1 to 7, or a lamp type.
 CREATE TABLE DesignCategory (ID INT, NodeSubType INT);
 -- NodeSubType 2 to 11 are sorting groups 1 to 10.
 CREATE TABLE SortingGroup (ID INT, NodeSubType INT);

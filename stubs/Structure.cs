@@ -28,7 +28,8 @@ namespace Structure {
         DCAdjustability,
         DCDesign,
         DCProtection,
-        DCControlable
+        DCControlable,
+        DCMaxDimension
     }
 
     /// <summary>

@@ -12,7 +12,8 @@ namespace SearchTableWorks.Tests {
             List<KeyValuePair<ProductParts, SearchCategories>> infos = Catalogue.Infos(ProductParts.Article,
                 SearchCategories.Name, SearchCategories.Number, SearchCategories.Picture, SearchCategories.DescriptionText,
                 SearchCategories.DescriptionId, SearchCategories.TenderText, SearchCategories.MountingType,
-                SearchCategories.DCMountingPlace, SearchCategories.AdditionalText1, SearchCategories.AdditionalPicture1,
+                SearchCategories.DCMountingPlace, SearchCategories.DCMaxDimension, SearchCategories.DCControlable,
+                SearchCategories.AdditionalText1, SearchCategories.AdditionalPicture1,
                 SearchCategories.SortNo, SearchCategories.LDC, SearchCategories.ProductType);
             infos.AddRange(Catalogue.Infos(ProductParts.LuminaireCase, SearchCategories.Color));
             infos.AddRange(Catalogue.Infos(ProductParts.Lamp, SearchCategories.Name, SearchCategories.Flux, SearchCategories.Power,
@@ -44,6 +45,8 @@ namespace SearchTableWorks.Tests {
                 Assert.Equal("Tender", c.Cell(100, 1031, ProductParts.Article, SearchCategories.TenderText));
                 Assert.Equal("Decke|Wall|Pendel", c.Cell(100, 1031, ProductParts.Article, SearchCategories.MountingType));
                 Assert.Equal("Innen", c.Cell(100, 1031, ProductParts.Article, SearchCategories.DCMountingPlace));
+                Assert.Equal("60 cm", c.Cell(100, 1031, ProductParts.Article, SearchCategories.DCMaxDimension));
+                Assert.Equal("Dimmable", c.Cell(100, 1031, ProductParts.Article, SearchCategories.DCControlable));
                 Assert.Equal("IP44", c.Cell(100, 1031, ProductParts.Article, SearchCategories.AdditionalText1));
                 Assert.Equal("102", c.Cell(100, 1031, ProductParts.Article, SearchCategories.AdditionalPicture1));
                 Assert.Equal(string.Empty, c.Cell(100, 0, ProductParts.Article, SearchCategories.AdditionalPicture1));

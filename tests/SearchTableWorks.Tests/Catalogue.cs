@@ -58,6 +58,12 @@ namespace SearchTableWorks.Tests {
             c.Insert("LanguageDependentInfo", 9, 500, 1, 1031, 0, "Innen");
             c.Insert("ArticleLink", 100, 500);
             c.Insert("ArticleLink", 100, 500);
+            c.Insert("DesignCategory", 510, 6);
+            c.Insert("LanguageDependentInfo", 18, 510, 1, 0, 0, "Dimmable");
+            c.Insert("ArticleLink", 100, 510);
+            c.Insert("DesignCategory", 520, 7);
+            c.Insert("LanguageDependentInfo", 19, 520, 1, 0, 0, "60 cm");
+            c.Insert("ArticleLink", 100, 520);
             c.Insert("SortingGroup", 600, 2);
             c.Insert("ArticleLink", 100, 600);
             c.Insert("LanguageDependentInfo", 10, 600, 1, 0, 0, "Series A");
