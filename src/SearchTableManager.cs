@@ -417,7 +417,7 @@ namespace SearchTableWorks {
                 conn.Open();
                 if (conn.State == ConnectionState.Open) {
                     // This count query always returns exactly one row, holding the count.
-                    string query = "SELECT COUNT(ArticleNodeID) FROM SearchTable;";
+                    string query = string.Format("SELECT COUNT(*) FROM [{0}];", tableName);
                     using (OleDatabaseCommand comm = new OleDatabaseCommand(conn.Reference, query)) {
 
                         // Only a DataTable result is checked; any other result type leaves the

@@ -38,6 +38,7 @@ namespace SearchTableWorks.Tests {
                 Assert.True(manager.DoesTableExist("Luminaire"));
                 Assert.False(manager.DoesTableExist("SearchTable"));
                 Assert.True(manager.IsTableEmpty("SearchTable"));
+                Assert.False(manager.IsTableEmpty("Luminaire"));
 
                 Catalogue.Run(manager, () => manager.BuildSearchTableInDb(Languages, Catalogue.Infos(ProductParts.Article, SearchCategories.Name), new List<int> { 999 }, true, false));
                 Assert.True(manager.DoesTableExist("searchtable"));
