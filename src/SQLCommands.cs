@@ -18,7 +18,7 @@ namespace SearchTableWorks {
             }
 
             public static string GetArticleIdFromSearchTable {
-                get { return "SELECT DISTINCT ArticleNodeId FROM SearchTable WHERE ProductPart = [Part:] AND SearchCategory = [Cat:] "; }
+                get { return "SELECT DISTINCT ArticleNodeId FROM SearchTable WHERE ProductPart = [Part:] AND Category = [Cat:] "; }
             }
 
             public static string PreFilterLangIdString {
