@@ -34,12 +34,14 @@ namespace SearchTableWorks {
             public static string GetArticleInfoTableForIds {
                 get {
                     // Access crosstab: the value picks text, then number, then id, and columns are
-                    // named "Part_Category" like the in-memory pivot.
+                    // named "Part_Category" like the in-memory pivot. One parameter binds one
+                    // value, so {0} is left for the id list, one parameter per id, e.g.
+                    // "[Id0:], [Id1:]".
                     return string.Format("{0} {1} {2} {3} {4} {5}",
                         "TRANSFORM First(IIf([Value] Is Not Null,[Value],IIf([NumericValue] Is Not Null,[NumericValue],[Id]))) AS Wert",
                         "SELECT SearchTable.ArticleNodeId",
                         "FROM SearchTable",
-                        "WHERE (((SearchTable.LanguageId)=[LangId:]) AND ((SearchTable.ArticleNodeId) In ([Ids:])))",
+                        "WHERE (((SearchTable.LanguageId)=[LangId:]) AND ((SearchTable.ArticleNodeId) In ({0})))",
                         "GROUP BY SearchTable.ArticleNodeId",
                         "PIVOT [ProductPart] & '_' & [Category];");
                 }
