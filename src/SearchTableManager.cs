@@ -1484,10 +1484,11 @@ namespace SearchTableWorks {
                         this.m_DBA.OpenDBConnection();
                     }
 
-                    // Both connections stay open for the whole loop; cancelling returns without
-                    // closing them, and only the completion handler closes m_DBA.
+                    // Both connections stay open for the whole loop; cancelling closes the
+                    // structure connection, and the completion handler closes m_DBA.
                     foreach (int id in args.IDList) {
                         if (this.m_BW.CancellationPending) {
+                            dba.CloseDBConnection();
                             e.Cancel = true;
                             return;
                         }
