@@ -1465,10 +1465,14 @@ namespace SearchTableWorks {
                     int progress = 0;
 
                     List<int> langIdList;
-                    // FAIL ends the build with result NOACTION; m_Errors tells the reason.
-                    if (this.CheckIfLanguagesOK(args.LangIdList, out langIdList, args.NagMode) == NonQueryResult.FAIL) {
+                    // FAIL ends the build with result NOACTION; m_Errors tells the reason. The
+                    // WARNING of nag mode is the result to start from, so that it sticks.
+                    NonQueryResult languagesResult = this.CheckIfLanguagesOK(args.LangIdList, out langIdList, args.NagMode);
+                    if (languagesResult == NonQueryResult.FAIL) {
                         return;
                     }
+
+                    e.Result = languagesResult;
 
                     bool hasDBChanges = false;
 

@@ -126,7 +126,8 @@ namespace SearchTableWorks.Tests {
                 Assert.Contains(manager.Errors, error => error.Message == "Default Language NOT selected!");
                 Assert.Equal(0, c.Query("SELECT * FROM SearchTable;").Rows.Count);
 
-                Catalogue.Run(manager, () => manager.BuildSearchTableInDb(new[] { 0, 1031, 2057 }, infos, true, false, true));
+                RunWorkerCompletedEventArgs nagged = Catalogue.Run(manager, () => manager.BuildSearchTableInDb(new[] { 0, 1031, 2057 }, infos, true, false, true));
+                Assert.Equal(NonQueryResult.WARNING, nagged.Result);
                 Assert.Contains(manager.Errors, error => error.LangId == 2057 && error.Message == "Language 2057 not supported!");
                 Assert.Equal("Wandleuchte", c.Cell(200, 1031, ProductParts.Article, SearchCategories.Name));
                 Assert.Equal(0, c.Query("SELECT * FROM SearchTable WHERE LanguageId = 2057;").Rows.Count);
