@@ -1539,7 +1539,7 @@ namespace SearchTableWorks {
                             // between the two calls.
                             lock (this) {
                                 this.PreFilterDbTable(langId);
-                                bool tried = this.WriteLanguageDependendXmlTable(langId, true);
+                                this.WriteLanguageDependendXmlTable(langId, true);
                             }
                         }
                     }
