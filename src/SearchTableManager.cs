@@ -674,7 +674,7 @@ namespace SearchTableWorks {
 
                 // One pivot row per article; the dictionary avoids a linear search of the result
                 // table for every source row.
-                Dictionary<int, DataRow> helperDic = new Dictionary<int, DataRow>();
+                Dictionary<int, DataRow> articleRows = new Dictionary<int, DataRow>();
 
                 foreach (DataRow row in m_Table.Rows) {
                     if (productParts.Contains(row["ProductPart"].ToString()) && categories.Contains(row["Category"].ToString())) {
@@ -687,13 +687,13 @@ namespace SearchTableWorks {
 
                             DataRow tableRow;
 
-                            if (helperDic.ContainsKey(artId)) {
-                                tableRow = helperDic[artId];
+                            if (articleRows.ContainsKey(artId)) {
+                                tableRow = articleRows[artId];
                             } else {
                                 tableRow = table.NewRow();
                                 tableRow["ArticleNodeId"] = artId;
                                 table.Rows.Add(tableRow);
-                                helperDic.Add(artId, tableRow);
+                                articleRows.Add(artId, tableRow);
                             }
 
                             // Rows whose part and category pass the filter but have no column,
@@ -804,11 +804,11 @@ namespace SearchTableWorks {
                 var rows = this.m_Table.Select(search, sort);
 
                 foreach (DataRow row in rows) {
-                    var temp = (int)row["ArticleNodeId"];
+                    int articleId = (int)row["ArticleNodeId"];
                     // Rows are not unique per article, so duplicates are dropped; List.Contains
                     // makes this a quadratic step on large tables.
-                    if (!ArticleIds.Contains(temp)) {
-                        ArticleIds.Add(temp);
+                    if (!ArticleIds.Contains(articleId)) {
+                        ArticleIds.Add(articleId);
                     }
                 }
                 retVal = QueryResult.SUCCESS;
@@ -843,9 +843,9 @@ namespace SearchTableWorks {
                 // Returns every distinct article id of the loaded language, in the table's order,
                 // which is sorted by ArticleNodeId when it comes from the database.
                 foreach (DataRow row in this.m_Table.Rows) {
-                    var temp = (int)row["ArticleNodeId"];
-                    if (!ArticleIds.Contains(temp)) {
-                        ArticleIds.Add(temp);
+                    int articleId = (int)row["ArticleNodeId"];
+                    if (!ArticleIds.Contains(articleId)) {
+                        ArticleIds.Add(articleId);
                     }
                 }
                 retVal = QueryResult.SUCCESS;
@@ -926,12 +926,12 @@ namespace SearchTableWorks {
 
                 // The zip sits next to the database file, so every copy of the database has its
                 // own caches.
-                string aim = Path.Combine(Path.GetDirectoryName(this.DbPath), string.Format(_zipFileName, lcid));
+                string zipPath = Path.Combine(Path.GetDirectoryName(this.DbPath), string.Format(_zipFileName, lcid));
 
                 // Without overwrite an existing zip is kept and the method returns false even
                 // though nothing failed.
-                if (overrideExistent || !System.IO.File.Exists(aim)) {
-                    retVal = DeCompressor.CompressToFile(aim, new List<string>(new[] { schemaPath, tablePath }));
+                if (overrideExistent || !System.IO.File.Exists(zipPath)) {
+                    retVal = DeCompressor.CompressToFile(zipPath, new List<string>(new[] { schemaPath, tablePath }));
                 }
             } catch {
                 retVal = false;
@@ -1325,15 +1325,15 @@ namespace SearchTableWorks {
         /// Gets the index of the group.
         /// </summary>
         /// <param name="art">The art.</param>
-        /// <param name="productParts">The product part to return.</param>
+        /// <param name="productPart">The product part to return.</param>
         /// <returns></returns>
-        private static List<int> GetGroupIndex(Article art, ProductParts productParts) {
+        private static List<int> GetGroupIndex(Article art, ProductParts productPart) {
             // Zero as the default means a part that is not a group matches only groups whose
             // subtype is 0.
             NodeSubTypes subType = 0;
             List<int> retVal = new List<int>();
 
-            switch (productParts) {
+            switch (productPart) {
                 case ProductParts.Group1:
                     subType = NodeSubTypes.SortingGroup1;
                     break;
@@ -2139,16 +2139,16 @@ namespace SearchTableWorks {
                                     }
                                     break;
                                 case ProductParts.LuminaireCase:
-                                    List<DataItem> helperList = ULDEngine.GetDataItems(art);
-                                    foreach (DataItem helperItem in helperList) {
+                                    List<DataItem> caseDataItems = ULDEngine.GetDataItems(art);
+                                    foreach (DataItem caseDataItem in caseDataItems) {
                                         switch (pair.Value) {
                                             case SearchCategories.Color:
                                                 // Cast to double so the colour lands in
                                                 // NumericValue; only the Color category is handled
                                                 // for the case.
-                                                value = (double)helperItem.Geo.Color;
+                                                value = (double)caseDataItem.Geo.Color;
                                                 foreach (int langId in langIds) {
-                                                    tableEntry = new SearchTableEntry(artId, langId, pair.Key, pair.Value, value, helperItem.Geo.ID);
+                                                    tableEntry = new SearchTableEntry(artId, langId, pair.Key, pair.Value, value, caseDataItem.Geo.ID);
                                                     if (!entries.Contains(tableEntry)) {
                                                         entries.Add(tableEntry);
                                                     }
@@ -2506,9 +2506,9 @@ namespace SearchTableWorks {
                                 case ProductParts.Group10:
                                     // An article can have several groups of the same level; each
                                     // gives its own rows.
-                                    List<int> helperIndizesInList = GetGroupIndex(art, pair.Key);
+                                    List<int> groupIndices = GetGroupIndex(art, pair.Key);
 
-                                    foreach (int index in helperIndizesInList) {
+                                    foreach (int index in groupIndices) {
                                         Group group = art.Groups[index];
                                         switch (pair.Value) {
                                             case SearchCategories.Name:
