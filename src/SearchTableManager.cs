@@ -1511,7 +1511,7 @@ namespace SearchTableWorks {
 
                             // A WARNING sticks and only a later FAIL replaces it; any other result
                             // is overwritten by the next article's.
-                            if ((e.Result is NonQueryResult)) {
+                            if (e.Result is NonQueryResult) {
                                 if ((NonQueryResult)e.Result != NonQueryResult.WARNING || result == NonQueryResult.FAIL) {
                                     e.Result = result;
                                 }
