@@ -57,12 +57,12 @@ namespace SearchTableWorks
         AdditionalPDF4,
         AdditionalPDF5,
         /// <summary>
-        /// None is kept last as the "no category" marker, after all real categories.
+        /// sort number of an article or group
         /// </summary>
         SortNo,
             
         /// <summary>
-        /// no category 
+        /// no category; kept last, after all real categories
         /// </summary>
         None
     }

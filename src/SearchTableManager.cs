@@ -1185,8 +1185,8 @@ namespace SearchTableWorks {
             } catch {
                 result = NonQueryResult.FAIL;
             } finally {
-                // Closing the connection here is also why BuildSearchTableInDb finds it closed
-                // again after preparing the structure.
+                // Like CreateIndex, closes the connection and opens it again when it was open
+                // before, as it is when BuildSearchTableInDb prepares the structure.
                 this.m_DBA.CloseDBConnection();
                 if (wasAlreadyOpen) {
                     this.m_DBA.OpenDBConnection();
