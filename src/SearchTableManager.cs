@@ -804,11 +804,11 @@ namespace SearchTableWorks {
                 var rows = this.m_Table.Select(search, sort);
 
                 foreach (DataRow row in rows) {
-                    int articleId = (int)row["ArticleNodeId"];
+                    int artId = (int)row["ArticleNodeId"];
                     // Rows are not unique per article, so duplicates are dropped; List.Contains
                     // makes this a quadratic step on large tables.
-                    if (!ArticleIds.Contains(articleId)) {
-                        ArticleIds.Add(articleId);
+                    if (!ArticleIds.Contains(artId)) {
+                        ArticleIds.Add(artId);
                     }
                 }
                 retVal = QueryResult.SUCCESS;
@@ -843,9 +843,9 @@ namespace SearchTableWorks {
                 // Returns every distinct article id of the loaded language, in the table's order,
                 // which is sorted by ArticleNodeId when it comes from the database.
                 foreach (DataRow row in this.m_Table.Rows) {
-                    int articleId = (int)row["ArticleNodeId"];
-                    if (!ArticleIds.Contains(articleId)) {
-                        ArticleIds.Add(articleId);
+                    int artId = (int)row["ArticleNodeId"];
+                    if (!ArticleIds.Contains(artId)) {
+                        ArticleIds.Add(artId);
                     }
                 }
                 retVal = QueryResult.SUCCESS;
